@@ -33,6 +33,9 @@ fi
 
 dotnet build Tesseract_OCR.sln
 
+# Mono runs C:\ProgramData\MyInf\proImgEnhancer.exe as /ProgramData/MyInf/proImgEnhancer.exe.
+install -D stubs/proImgEnhancer.exe /ProgramData/MyInf/proImgEnhancer.exe
+
 case "${1:-}" in
   test)
     xvfb-run -a dotnet test Tesseract_OCR.sln ;;

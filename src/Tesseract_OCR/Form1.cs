@@ -150,7 +150,7 @@ namespace Tesseract_OCR
 
             string[] strLines = System.IO.File.ReadAllLines("system.txt");
 
-            // Only lines starting with "ts" or "id" are used here. Every line must be at least two
+            // Only lines starting with "ts", "id" or "sc" are used here. Every line must be at least two
             // characters long, since Substring(0, 2) throws on a shorter or blank line and the
             // form then fails to construct.
             foreach (string strLine in strLines)
@@ -167,11 +167,18 @@ namespace Tesseract_OCR
                     // flag instead, and any other value is looked up as an id in tbl_alarm_list.
                     strLibraryLinkedID = strLine.Replace("id=", "");
                 }
+                else if (strLine.Substring(0, 2) == "sc")
+                {
+                    // The code queued and logged for text that matches no alarm.
+                    strSecs_Code = strLine.Replace("sc=", "");
+                }
             }
 
 
             boolDontPushUnidentified = false;
             boolPopUp = false;
+
+            Proccess();
         }
         
        
