@@ -38,7 +38,7 @@ install -D stubs/proImgEnhancer.exe /ProgramData/MyInf/proImgEnhancer.exe
 
 case "${1:-}" in
   test)
-    xvfb-run -a dotnet test Tesseract_OCR.sln ;;
+    timeout 900 xvfb-run -a dotnet test Tesseract_OCR.sln ;;
   start)
     # The working folder: system.txt, the screenshot folder, both tessdata folders and the batch
     # pass's copy folder, each under the literal name that Mono gives the code's Windows path.
