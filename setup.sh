@@ -1,6 +1,7 @@
 #!/usr/bin/env bash
 # Sets up Infinite OCR on Debian and then, as asked, runs its tests or starts it:
-#   bash setup.sh         install what is missing, start MariaDB and RabbitMQ, load the schema, build
+#   bash setup.sh         install what is missing, start MariaDB and RabbitMQ, load the schema, build,
+#                         lay out the working folder run/
 #   bash setup.sh test    the same, then every test under Xvfb
 #   bash setup.sh start   the same, then the program in the working folder run/
 set -euo pipefail
@@ -21,7 +22,7 @@ mysql < src/Tesseract_OCR/schema.sql
 
 # RabbitMQ carries Mono's System.Messaging in place of MSMQ.
 rabbitmqctl status > /dev/null 2>&1 || rabbitmq-server -detached
-rabbitmqctl await_startup > /dev/null
+for attempt in $(seq 30); do rabbitmqctl await_startup > /dev/null 2>&1 && break; sleep 2; done
 
 # English data that the legacy engine (EngineMode.TesseractOnly) can load.
 data=src/Tesseract_OCR/tessdata/eng.traineddata
@@ -36,16 +37,17 @@ dotnet build Tesseract_OCR.sln
 # Mono runs C:\ProgramData\MyInf\proImgEnhancer.exe as /ProgramData/MyInf/proImgEnhancer.exe.
 install -D stubs/proImgEnhancer.exe /ProgramData/MyInf/proImgEnhancer.exe
 
+# The working folder run/: system.txt, the screenshot folder, both tessdata folders and the batch
+# pass's copy folder, each under the literal name that Mono gives the code's Windows path.
+mkdir -p run/C:/ProgramData/MyInf/tessdata run/tessdata 'run/C:\Infinite\Alarm' 'run/alarm\Alarm'
+[ -f run/system.txt ] || cp src/Tesseract_OCR/system.txt run/
+ln -sf "$PWD/$data" run/tessdata/
+ln -sf "$PWD/$data" run/C:/ProgramData/MyInf/tessdata/
+
 case "${1:-}" in
   test)
     timeout 900 xvfb-run -a dotnet test Tesseract_OCR.sln ;;
   start)
-    # The working folder: system.txt, the screenshot folder, both tessdata folders and the batch
-    # pass's copy folder, each under the literal name that Mono gives the code's Windows path.
-    mkdir -p run/C:/ProgramData/MyInf/tessdata run/tessdata 'run/C:\Infinite\Alarm' 'run/alarm\Alarm'
-    [ -f run/system.txt ] || cp src/Tesseract_OCR/system.txt run/
-    ln -sf "$PWD/$data" run/tessdata/
-    ln -sf "$PWD/$data" run/C:/ProgramData/MyInf/tessdata/
     cd run
     if [ -n "${DISPLAY:-}" ]; then
       mono ../src/Tesseract_OCR/bin/Debug/net48/Tesseract_OCR.exe
