@@ -150,8 +150,8 @@ namespace Tesseract_OCR
 
             string[] strLines = System.IO.File.ReadAllLines("system.txt");
 
-            // Only lines starting with "ts", "id" or "sc" are used here. Every line must be at least two
-            // characters long, since Substring(0, 2) throws on a shorter or blank line and the
+            // Only lines starting with "ts", "id" or "sc" are used here. Every line must be at least
+            // two characters long, since Substring(0, 2) throws on a shorter or blank line and the
             // form then fails to construct.
             foreach (string strLine in strLines)
             {
