@@ -202,6 +202,10 @@ namespace Tesseract_OCR
 
                 txtResult.Text = OCRPage.GetText();
 
+                OCRPage.Dispose();
+                _ocrEngine.Dispose();
+                OCRImage.Dispose();
+
                 string strN = " ";
 
                 // Collapses line breaks to spaces before the literal removals below, which depend
@@ -402,6 +406,10 @@ namespace Tesseract_OCR
                 txtResult.Text = OCRPage.GetText();
 
                 strResult = OCRPage.GetText();
+
+                OCRPage.Dispose();
+                _ocrEngine.Dispose();
+                OCRImage.Dispose();
 
                 string strResult1 = txtResult.Text;
 
@@ -711,6 +719,10 @@ namespace Tesseract_OCR
                 txtResult.Text = OCRPage.GetText();
 
                 strResult = OCRPage.GetText();
+
+                OCRPage.Dispose();
+                _ocrEngine.Dispose();
+                OCRImage.Dispose();
 
                 string strResult1 = txtResult.Text;
 
