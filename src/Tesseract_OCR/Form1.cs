@@ -696,8 +696,9 @@ namespace Tesseract_OCR
         private void btnStart_Click(object sender, EventArgs e)
         {
             // Maximum equals the file count, so one step per file fills the bar exactly from a
-            // starting Value of 0.
+            // Value of 0, which each pass starts from.
             progressBar1.Maximum = lstFile.Items.Count;
+            progressBar1.Value = 0;
             string strRecord;
             DataTable dtRecord = new DataTable();
             DBClassLocal dbcnlocal = new DBClassLocal();
