@@ -176,20 +176,29 @@ namespace Tesseract_OCR.Tests
             form = new Form1();
             form.Show();
             Labels();
-            Rows("delete from tbl_alarm");
 
             Button start = Control<Button>("btnStart");
             start.Enabled = true;
-            using (Process answer = Xdotool("search --sync --onlyvisible --name '^OK$' windowfocus --sync key Return"))
+            // A second pass runs as the first, and each pass lets go of its bitmaps, engines and
+            // pages: left to the collector, they hold some 18 MB of native memory per file.
+            for (int pass = 0; pass < 2; pass++)
             {
-                start.PerformClick();
-                answer.WaitForExit();
-            }
+                Rows("delete from tbl_alarm");
+                GC.Collect();
+                GC.WaitForPendingFinalizers();
+                long memory = Process.GetCurrentProcess().WorkingSet64;
+                using (Process answer = Xdotool("search --sync --onlyvisible --name '^OK$' windowfocus --sync key Return"))
+                {
+                    start.PerformClick();
+                    answer.WaitForExit();
+                }
 
-            Assert.True(File.Exists(@"alarm\Alarm/a.jpg") && File.Exists(@"alarm\Alarm/b.jpg"));
-            Assert.Equal(new[] { "Nothing Known 42|Nothing Known 42|" + Shot("b.jpg") + "|Nothing Known 42|" + today, "Pump Fault 9|Pump Fault 9|" + Shot("a.jpg") + "|Pump Fault 9|" + today },
-                Logged().OrderBy(row => row));
-            Assert.Empty(Labels());
+                Assert.True(Process.GetCurrentProcess().WorkingSet64 - memory < 16 << 20, "the pass kept its native memory");
+                Assert.True(File.Exists(@"alarm\Alarm/a.jpg") && File.Exists(@"alarm\Alarm/b.jpg"));
+                Assert.Equal(new[] { "Nothing Known 42|Nothing Known 42|" + Shot("b.jpg") + "|Nothing Known 42|" + today, "Pump Fault 9|Pump Fault 9|" + Shot("a.jpg") + "|Pump Fault 9|" + today },
+                    Logged().OrderBy(row => row));
+                Assert.Empty(Labels());
+            }
         }
 
         [Fact]
