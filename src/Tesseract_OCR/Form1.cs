@@ -30,7 +30,7 @@ namespace Tesseract_OCR
 
         /// <summary>
         /// Runs a statement that returns no rows. A failed Open is ignored, so an unreachable
-        /// server shows up as the exception from ExecuteNonQuery, which reaches the caller before
+        /// server shows up as the exception from ExecuteNonQuery, which reaches the caller after
         /// Close runs.
         /// </summary>
         public void RunInsertDeleteUpdateQry(string sql)
@@ -45,15 +45,20 @@ namespace Tesseract_OCR
             }
             cmd.Connection = cn;
             cmd.CommandText = sql;
-            cmd.ExecuteNonQuery();
-
             try
             {
-                cn.Close();
+                cmd.ExecuteNonQuery();
             }
-            catch
+            finally
             {
+                try
+                {
+                    cn.Close();
+                }
+                catch
+                {
 
+                }
             }
 
             string sTime;
@@ -98,15 +103,20 @@ namespace Tesseract_OCR
             }
             cmd.Connection = cn;
             cmd.CommandText = sql;
-            cmd.ExecuteNonQuery();
-
             try
             {
-                cn.Close();
+                cmd.ExecuteNonQuery();
             }
-            catch
+            finally
             {
+                try
+                {
+                    cn.Close();
+                }
+                catch
+                {
 
+                }
             }
 
             string sTime;
