@@ -123,11 +123,12 @@ namespace Tesseract_OCR
             sTime = System.DateTime.Now.ToString("T");
         }
 
-        public DataTable GetRecords(string sql)
+        public DataTable GetRecords(string sql, params MySqlParameter[] parameters)
         {
             DataTable dt = new DataTable();
 
             da = new MySqlDataAdapter(sql, cn);
+            da.SelectCommand.Parameters.AddRange(parameters);
             da.Fill(dt);
             return dt;
         }
@@ -672,8 +673,8 @@ namespace Tesseract_OCR
             dbcnlocal.RunInsertDeleteUpdateQry(strSQL);
 
             strSQL = "select * from tbl_alarm_list where id in ";
-            strSQL = strSQL + "(select link_to_alarm_id from tbl_capturing_library where captured_string = '" + MySqlHelper.EscapeString(txtResult.Text) + "')";
-            dtTable1 = dbcnlocal.GetRecords(strSQL);
+            strSQL = strSQL + "(select link_to_alarm_id from tbl_capturing_library where captured_string = '" + MySqlHelper.EscapeString(txtResult.Text) + "' and link_to_alarm_id = @id)";
+            dtTable1 = dbcnlocal.GetRecords(strSQL, new MySqlParameter("@id", txtLinkToAlarmCode.Text));
 
             // No rows when the typed id matches no alarm; nothing is queued or logged, but the
             // link row stays.
