@@ -647,6 +647,7 @@ namespace Tesseract_OCR
             var myQueue = new MessageQueue(strQueuePath);
             var msg = new System.Messaging.Message(strMessage);
             myQueue.Send(msg, strLabel);
+            myQueue.Dispose();
         }
 
         /// <summary>
