@@ -8,6 +8,7 @@ using System.IO;
 using System.Linq;
 using System.Messaging;
 using System.Reflection;
+using System.Runtime.InteropServices;
 using System.Windows.Forms;
 using MySql.Data.MySqlClient;
 using Xunit;
@@ -180,20 +181,19 @@ namespace Tesseract_OCR.Tests
             Button start = Control<Button>("btnStart");
             start.Enabled = true;
             // A second pass runs as the first, and each pass lets go of its bitmaps, engines and
-            // pages: left to the collector, they hold some 18 MB of native memory per file.
+            // pages: left to the collector, they hold some 13 MB from malloc per file.
             for (int pass = 0; pass < 2; pass++)
             {
                 Rows("delete from tbl_alarm");
-                GC.Collect();
-                GC.WaitForPendingFinalizers();
-                long memory = Process.GetCurrentProcess().WorkingSet64;
-                using (Process answer = Xdotool("search --sync --onlyvisible --name '^OK$' windowfocus --sync key Return"))
+                long memory = InUse();
+                // Answers "Done" until the pass ends: a Return that comes before the box is ready is lost.
+                using (Process answer = Process.Start(new ProcessStartInfo("sh", "-c \"for i in $(seq 30); do timeout 5 xdotool search --onlyvisible --name '^OK$' windowfocus --sync key Return; sleep 1; done\"") { UseShellExecute = false }))
                 {
                     start.PerformClick();
-                    answer.WaitForExit();
+                    answer.Kill();
                 }
 
-                Assert.True(Process.GetCurrentProcess().WorkingSet64 - memory < 16 << 20, "the pass kept its native memory");
+                Assert.True(InUse() - memory < 8 << 20, "the pass kept its native memory");
                 Assert.True(File.Exists(@"alarm\Alarm/a.jpg") && File.Exists(@"alarm\Alarm/b.jpg"));
                 Assert.Equal(new[] { "Nothing Known 42|Nothing Known 42|" + Shot("b.jpg") + "|Nothing Known 42|" + today, "Pump Fault 9|Pump Fault 9|" + Shot("a.jpg") + "|Pump Fault 9|" + today },
                     Logged().OrderBy(row => row));
@@ -287,6 +287,22 @@ namespace Tesseract_OCR.Tests
         List<string> Logged()
         {
             return Rows("select alarm_code, alarm, file, data, date_format(date, '%Y-%m-%d') from tbl_alarm");
+        }
+
+        [StructLayout(LayoutKind.Sequential)]
+        struct MallInfo
+        {
+            public long arena, ordblks, smblks, hblks, hblkhd, usmblks, fsmblks, uordblks, fordblks, keepcost;
+        }
+
+        [DllImport("libc")]
+        static extern MallInfo mallinfo2();
+
+        /// <summary>The bytes that the process holds from malloc, as glibc counts them.</summary>
+        static long InUse()
+        {
+            MallInfo info = mallinfo2();
+            return info.uordblks + info.hblkhd;
         }
 
         static List<string> Rows(string sql, params object[] values)
