@@ -25,7 +25,6 @@ namespace Tesseract_OCR
     {
         MySqlConnection cn = new MySqlConnection("server=sensors.example;database=sensor_data;password=YOUR_PASSWORD;username=sensor_user");
         MySqlCommand cmd = new MySqlCommand();
-        string sql;
         MySqlDataAdapter da;
 
         /// <summary>
@@ -60,9 +59,6 @@ namespace Tesseract_OCR
 
                 }
             }
-
-            string sTime;
-            sTime = System.DateTime.Now.ToString("T");
         }
 
         /// <summary>
@@ -88,7 +84,6 @@ namespace Tesseract_OCR
     {
         MySqlConnection cn = new MySqlConnection("server=localhost;database=infinite;password=YOUR_PASSWORD;username=root");
         MySqlCommand cmd = new MySqlCommand();
-        string sql;
         MySqlDataAdapter da;
 
         public void RunInsertDeleteUpdateQry(string sql)
@@ -118,9 +113,6 @@ namespace Tesseract_OCR
 
                 }
             }
-
-            string sTime;
-            sTime = System.DateTime.Now.ToString("T");
         }
 
         public DataTable GetRecords(string sql, params MySqlParameter[] parameters)
@@ -217,12 +209,10 @@ namespace Tesseract_OCR
                 _ocrEngine.Dispose();
                 OCRImage.Dispose();
 
-                string strN = " ";
-
                 // Collapses line breaks to spaces before the literal removals below, which depend
                 // on it. Example: "E12 Door\r\nOpen (L)\n" becomes "E12 Door Open (L)", then "E12
                 // Door Open L" once parentheses go.
-                string strResult = txtResult.Text.Trim().Replace("\r\n", strN).Replace("\n", strN).Replace("\r", strN);
+                string strResult = txtResult.Text.Trim().Replace("\r\n", " ").Replace("\n", " ").Replace("\r", " ");
 
                 strResult = Regex.Replace(strResult.Trim(), @"\t|\n|\r", " ");
                 strResult = strResult.Replace('\r', '\n');
@@ -263,29 +253,6 @@ namespace Tesseract_OCR
                 }
 
                 txtResult.Text = strResult;
-
-                string strResult1 = txtResult.Text;
-
-                try
-                {
-                    if (strResult1 == "+ new line character")
-                    {
-
-                    }
-                    else
-                    {
-                        strResult1 = "";
-                    }
-
-
-
-                }
-                catch
-                {
-                }
-
-
-
             }
         }
 
@@ -402,13 +369,11 @@ namespace Tesseract_OCR
         {
                 string strSQL;
                 string strFilename;
-                string strImageFilePath;
                 string strResult;
                 
                 strFilename = lstFile.Items[lstFile.Items.Count - 1].ToString();
-                strImageFilePath = strFilename;
 
-                Bitmap OCRImage = new Bitmap(strImageFilePath);
+                Bitmap OCRImage = new Bitmap(strFilename);
 
                
                 TesseractEngine _ocrEngine = new TesseractEngine(@"C:/ProgramData/MyInf/tessdata", "eng", EngineMode.TesseractOnly);
@@ -422,14 +387,10 @@ namespace Tesseract_OCR
                 _ocrEngine.Dispose();
                 OCRImage.Dispose();
 
-                string strResult1 = txtResult.Text;
-
-                string strN = " ";
-
                 // tbl_capturing_library is matched by exact equality, so this cleaning must stay
                 // the same as when captures were saved; any change stops earlier captured strings
                 // from matching.
-                string strResult2 = strResult.Trim().Replace("\r\n", strN).Replace("\n", strN).Replace("\r", strN);
+                string strResult2 = strResult.Trim().Replace("\r\n", " ").Replace("\n", " ").Replace("\r", " ");
 
                 strResult2 = Regex.Replace(strResult2.Trim(), @"\t|\n|\r", " ");
                 strResult2 = strResult2.Replace('\r', '\n');
@@ -524,13 +485,9 @@ namespace Tesseract_OCR
 
                     txtResult.Text = strResult2;
 
-                    string strSaveText = strResult2;
-                    string strKeyText = strResult2;
-
                     long lngReserveSecs_Code = intSecs_Code + intNoOfRecord;
                     string strReserveSecs_Code = lngReserveSecs_Code.ToString();
 
-                    string strRecord;
                     string strSearchCriteria = "";
                     DataTable dtRecord = new DataTable();
                     DBClassLocal dbcnlocal1 = new DBClassLocal();
@@ -631,9 +588,6 @@ namespace Tesseract_OCR
                             dbcnlocal.RunInsertDeleteUpdateQry(strSQL1);
                         }
                     }
-
-                    strResult1 = "";
-                    
                 }
             
         }
@@ -657,7 +611,6 @@ namespace Tesseract_OCR
         private void btnLink_Click(object sender, EventArgs e)
         {
             string strSQL = "";
-            DataTable dtTable = new DataTable();
             DBClassLocal dbcnlocal = new DBClassLocal();
 
             DataTable dtTable1 = new DataTable();
@@ -712,18 +665,15 @@ namespace Tesseract_OCR
             progressBar1.Maximum = lstFile.Items.Count;
             progressBar1.Value = 0;
             string strRecord;
-            DataTable dtRecord = new DataTable();
             DBClassLocal dbcnlocal = new DBClassLocal();
             foreach (var file in lstFile.Items)
             {
                 string strFilename;
-                string strImageFilePath;
                 string strResult;
 
                 strFilename = file.ToString();
-                strImageFilePath = strFilename;
 
-                Bitmap OCRImage = new Bitmap(strImageFilePath);
+                Bitmap OCRImage = new Bitmap(strFilename);
 
 
                 TesseractEngine _ocrEngine = new TesseractEngine(@"C:/ProgramData/MyInf/tessdata", "eng", EngineMode.TesseractOnly);
@@ -737,11 +687,7 @@ namespace Tesseract_OCR
                 _ocrEngine.Dispose();
                 OCRImage.Dispose();
 
-                string strResult1 = txtResult.Text;
-
-                string strN = " ";
-
-                string strResult2 = strResult.Trim().Replace("\r\n", strN).Replace("\n", strN).Replace("\r", strN);
+                string strResult2 = strResult.Trim().Replace("\r\n", " ").Replace("\n", " ").Replace("\r", " ");
 
                 strResult2 = Regex.Replace(strResult2.Trim(), @"\t|\n|\r", " ");
                 // Unlike Proccess, this path does not strip the ts= fragments or parentheses, so
@@ -785,7 +731,7 @@ namespace Tesseract_OCR
                     strRecord = "insert into tbl_alarm (alarm_code, alarm, file, date, time, data) values (";
                     strRecord = strRecord + "'" + MySqlHelper.EscapeString(strResult2) + "', ";
                     strRecord = strRecord + "'" + MySqlHelper.EscapeString(strResult2) + "', ";
-                    strRecord = strRecord + "'" + MySqlHelper.EscapeString(strImageFilePath) + "', ";
+                    strRecord = strRecord + "'" + MySqlHelper.EscapeString(strFilename) + "', ";
                     strRecord = strRecord + "'" + System.DateTime.Now.ToString("yyyy-MM-dd") + "', ";
                     strRecord = strRecord + "'" + System.DateTime.Now.ToString("HH:mm:ss") + "', ";
                     strRecord = strRecord + "'" + MySqlHelper.EscapeString(strResult2) + "') ";
