@@ -200,13 +200,13 @@ namespace Tesseract_OCR
 
                 // This tessdata path is relative to the working directory, unlike the absolute
                 // path used by Proccess and btnStart_Click.
-                TesseractEngine _ocrEngine = new TesseractEngine(@"./tessdata", "eng", EngineMode.TesseractOnly);
-                Page OCRPage = _ocrEngine.Process(OCRImage);
+                TesseractEngine OCREngine = new TesseractEngine(@"./tessdata", "eng", EngineMode.TesseractOnly);
+                Page OCRPage = OCREngine.Process(OCRImage);
 
                 txtResult.Text = OCRPage.GetText();
 
                 OCRPage.Dispose();
-                _ocrEngine.Dispose();
+                OCREngine.Dispose();
                 OCRImage.Dispose();
 
                 // Collapses line breaks to spaces before the literal removals below, which depend
@@ -376,15 +376,15 @@ namespace Tesseract_OCR
                 Bitmap OCRImage = new Bitmap(strFilename);
 
                
-                TesseractEngine _ocrEngine = new TesseractEngine(@"C:/ProgramData/MyInf/tessdata", "eng", EngineMode.TesseractOnly);
-                Page OCRPage = _ocrEngine.Process(OCRImage);
+                TesseractEngine OCREngine = new TesseractEngine(@"C:/ProgramData/MyInf/tessdata", "eng", EngineMode.TesseractOnly);
+                Page OCRPage = OCREngine.Process(OCRImage);
 
                 txtResult.Text = OCRPage.GetText();
 
                 strResult = OCRPage.GetText();
 
                 OCRPage.Dispose();
-                _ocrEngine.Dispose();
+                OCREngine.Dispose();
                 OCRImage.Dispose();
 
                 // tbl_capturing_library is matched by exact equality, so this cleaning must stay
@@ -676,15 +676,15 @@ namespace Tesseract_OCR
                 Bitmap OCRImage = new Bitmap(strFilename);
 
 
-                TesseractEngine _ocrEngine = new TesseractEngine(@"C:/ProgramData/MyInf/tessdata", "eng", EngineMode.TesseractOnly);
-                Page OCRPage = _ocrEngine.Process(OCRImage);
+                TesseractEngine OCREngine = new TesseractEngine(@"C:/ProgramData/MyInf/tessdata", "eng", EngineMode.TesseractOnly);
+                Page OCRPage = OCREngine.Process(OCRImage);
 
                 txtResult.Text = OCRPage.GetText();
 
                 strResult = OCRPage.GetText();
 
                 OCRPage.Dispose();
-                _ocrEngine.Dispose();
+                OCREngine.Dispose();
                 OCRImage.Dispose();
 
                 string strResult2 = strResult.Trim().Replace("\r\n", " ").Replace("\n", " ").Replace("\r", " ");
