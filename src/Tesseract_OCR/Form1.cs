@@ -226,9 +226,9 @@ namespace Tesseract_OCR
                 // '|' makes this loop throw.
                 string[] strRemove = strReplaceTroubleshootText.Split('|');
 
-                foreach (string strPut in strRemove)
+                foreach (string strFragment in strRemove)
                 {
-                    strResult = strResult.Replace(strPut, "");
+                    strResult = strResult.Replace(strFragment, "");
                 }
 
                 strResult = strResult.Replace("(", "");
@@ -401,9 +401,9 @@ namespace Tesseract_OCR
 
                 string[] strRemove = strReplaceTroubleshootText.Split('|');
 
-                foreach (string strPut in strRemove)
+                foreach (string strFragment in strRemove)
                 {
-                    strResult2 = strResult2.Replace(strPut, "");
+                    strResult2 = strResult2.Replace(strFragment, "");
                 }
                 strResult2 = strResult2.Replace("(", "");
                 strResult2 = strResult2.Replace(")", "");
